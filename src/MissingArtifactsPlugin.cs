@@ -53,7 +53,7 @@ namespace MissingArtifactsTracker
 
         private void Awake()
         {
-            Logger.LogInfo($"[{PluginName}] UI Overlay v1.4.0 Initialized.");
+            Logger.LogInfo($"[{PluginName}] UI Overlay v{PluginVersion} Initialized.");
             Stage.onStageStartGlobal += OnStageStart;
             InitTextures();
         }
