@@ -109,7 +109,7 @@ namespace MissingArtifactsTracker
             bool isSkyMeadow = currentSceneName.Contains("skymeadow");
             // Both substrings mark the same notice; a scene name containing either sets the
             // Helminth Hatchery hint.
-            bool isLemuriansTemple = currentSceneName.Contains("lemuriantemple") || currentSceneName.Contains("itgrovetime");
+            bool isHelminthHatchery = currentSceneName.Contains("lemuriantemple") || currentSceneName.Contains("itgrovetime");
 
             // Also check the localized stage name
             SceneDef sceneDef = SceneCatalog.GetSceneDefFromSceneName(currentSceneName);
@@ -117,12 +117,12 @@ namespace MissingArtifactsTracker
             {
                 string nameStr = Language.GetString(sceneDef.nameToken).ToLowerInvariant();
                 if (nameStr.Contains("sky meadow")) isSkyMeadow = true;
-                if (nameStr.Contains("helminth hatchery")) isLemuriansTemple = true;
+                if (nameStr.Contains("helminth hatchery")) isHelminthHatchery = true;
             }
 
             // Only the first stage (no stages cleared yet) or the two special maps show the panel;
             // every later stage exits here and leaves the previous list and notice untouched.
-            if (!isFirstStage && !isSkyMeadow && !isLemuriansTemple)
+            if (!isFirstStage && !isSkyMeadow && !isHelminthHatchery)
             {
                 yield break;
             }
@@ -132,7 +132,7 @@ namespace MissingArtifactsTracker
             {
                 stageNotice = "SKY MEADOW: Compound Portal Available Below";
             }
-            else if (isLemuriansTemple)
+            else if (isHelminthHatchery)
             {
                 stageNotice = "HELMINTH HATCHERY: Check Hidden Switches";
             }
